@@ -430,6 +430,12 @@ namespace DraroRel.Data
 					col.ColumnName = "SampleFactor";
 					dSet.Tables["ElementLines"].Columns.Add(col);
 
+					col = new DataColumn();
+					col.DataType = System.Type.GetType("System.Int32");
+					col.AllowDBNull = true;
+					col.ColumnName = "Num";
+					dSet.Tables["ElementLines"].Columns.Add(col);
+
 					mIGetDataElements.GetSessionData(dSet, mISetupParams);
 
 					BuildTables(dSet);

@@ -106,12 +106,12 @@ namespace DraroRel.Data
 		{
 			DataSet dataSet = null;
 
-			if (mAcquisitionType == AcquisitionType.SessionDataPending ||
-				mAcquisitionType == AcquisitionType.SessionDataUpdate) 
+			if (mAcquisitionType == AcquisitionType.Normal ||
+				mAcquisitionType == AcquisitionType.TemplateLog) 
 				dataSet = new DataSet();
 			else
-				if (mAcquisitionType == AcquisitionType.SessionDataAppend ||
-					mAcquisitionType == AcquisitionType.SessionDataLoad)
+				if (mAcquisitionType == AcquisitionType.AppendGetData ||
+					mAcquisitionType == AcquisitionType.RefreshGetData)
 			{
 				if (mDataSet != null)
 					dataSet = mDataSet;

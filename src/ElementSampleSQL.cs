@@ -5,9 +5,6 @@ namespace DraroRel.Data
 	using System.Data.SqlClient;
 	using System.Text;
 	using System.Collections.Generic;
-	using Sherpa.Utils.Spt;
-	using Sherpa.UtilityBPs;
-	using Sherpa.ArrayConvert;
 	using Sherpa.DataTierInterface;
 	using Sherpa.BSTierInterface;
 
@@ -284,8 +281,8 @@ namespace DraroRel.Data
 				cmdText.Append("'");
 				cmdText.Append(")");
 			}
-			// NotSet adds no filter. Active matches S.Active = 1, and any other state matches 0.
-			if (smplBrwParam.ActiveStateRef != SampleBrowserParam.ActiveState.NotSet)
+			// All adds no filter. Active matches S.Active = 1, and any other state matches 0.
+			if (smplBrwParam.ActiveStateRef != SampleBrowserParam.ActiveState.All)
 			{
 				cmdText.Append("AND (");
 				cmdText.Append("S.Active = '");

@@ -206,7 +206,7 @@ namespace DraroRel.Data
                     sb.Append(")");
                 }
 
-                if (bParam.ActiveStateRef != SampleBrowserParam.ActiveState.Both)
+                if (bParam.ActiveStateRef != SampleBrowserParam.ActiveState.All)
                 {
                     sb.Append("AND (");
                     sb.Append("S.Active = '");

@@ -1,11 +1,8 @@
 using System.Data.SqlClient;
 using Sherpa.DataTierInterface;
 using Topos.TPDataTier;
-using Topos.Config;
 using Topos.ToposExceptions;
-using Topos.SecurityProxy;
 using Sherpa.BSTierInterface;
-using Topos.TPDataTier.Queries;
 
 namespace DraroRel.Data
 {

@@ -5,9 +5,6 @@ namespace DraroRel.Data
 	using System.Data.SqlClient;
 	using System.Text;
 	using System.Collections.Generic;
-	using Sherpa.Utils.Spt;
-	using Sherpa.UtilityBPs;
-	using Sherpa.ArrayConvert;
 	using Sherpa.DataTierInterface;
 	using Sherpa.BSTierInterface;
 
@@ -318,9 +315,9 @@ namespace DraroRel.Data
 				cmdText.Append("'");
 				cmdText.Append(")");
 			}
-			// NotSet leaves the active state unfiltered. Active maps to 1, and any other state
+			// All leaves the active state unfiltered. Active maps to 1, and any other state
 			// maps to 0.
-			if (smplBrwParam.ActiveStateRef != SampleBrowserParam.ActiveState.NotSet)
+			if (smplBrwParam.ActiveStateRef != SampleBrowserParam.ActiveState.All)
 			{
 				cmdText.Append("AND (");
 				cmdText.Append("S.Active = '");

@@ -4,9 +4,6 @@ namespace DraroRel.Data{
 	using System.Data.SqlClient;
 	using System.Text;
 	using System.Collections.Generic;
-	using Sherpa.Utils.Spt;
-	using Sherpa.UtilityBPs;
-	using Sherpa.ArrayConvert;
 	using Sherpa.DataTierInterface;
 	using Sherpa.BSTierInterface;
 

@@ -1,0 +1,34 @@
+// Stand-in for the host application's framework: the exceptions that the data tiers throw.
+using System;
+
+namespace Topos.ToposExceptions
+{
+    public class BSTierException : Exception
+    {
+        private string mUserAction;
+
+        public BSTierException(string message) : base(message) { }
+
+        public BSTierException(string message, Exception inner) : base(message, inner) { }
+
+        public BSTierException(string message, string userAction, Exception inner) : base(message, inner)
+        {
+            mUserAction = userAction;
+        }
+
+        public string UserAction
+        {
+            get { return mUserAction; }
+        }
+    }
+}
+
+namespace Topos.TPDataTier
+{
+    public class DataTierException : Exception
+    {
+        public DataTierException(string message) : base(message) { }
+
+        public DataTierException(string message, Exception inner) : base(message, inner) { }
+    }
+}
