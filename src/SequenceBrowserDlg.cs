@@ -96,6 +96,15 @@ namespace DraroRel.Data
 			dtpFrom.Value = mParam.StartDate.Date;
 			dtpTo.Value = mParam.EndDate.Date;
 
+			// the param's methods start checked; the first load keeps those still listed
+			if (mParam.MethodList != null)
+			{
+				foreach (object name in mParam.MethodList)
+				{
+					clbMethods.Items.Add(name.ToString(), true);
+				}
+			}
+
 			chkGetElements.Checked = mParam.GetElements;
 			chkGetRepeats.Checked = mParam.GetRepeats;
 			chkGetMethodData.Checked = mParam.GetMethodData;
