@@ -60,12 +60,16 @@ namespace DraroRel.Example
                     return 0;
                 }
 
-                if (Array.IndexOf(args, "--new-samples") >= 0)
+                bool newSamples = Array.IndexOf(args, "--new-samples") >= 0;
+                if (newSamples)
                     ((BrowserParam)tier.SetupParams).IsRefreshNewSamplesState = true;
                 if (load != null)
                 {
                     using (Stream stream = File.OpenRead(load))
                         tier.AcquireSession(stream);
+                    // the loaded query brings params of its own
+                    if (newSamples)
+                        ((BrowserParam)tier.SetupParams).IsRefreshNewSamplesState = true;
                 }
                 else if (tier.AcquireSession() != DialogResult.OK)
                 {

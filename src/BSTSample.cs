@@ -408,6 +408,7 @@ namespace DraroRel.Data
                 mIGetDataSample.GetBrowserData(dSet, mISetupParams);
                 mIGetDataLibrary.GetBrowserData(dSet, mISetupParams);
                 mIGetDataUser.GetBrowserData(dSet, mISetupParams);
+                mIGetDataInstrument.GetBrowserData(dSet, mISetupParams);
                 mIGetDataMethod.GetBrowserData(dSet, mISetupParams);
                 mIGetDataSequenceData.GetBrowserData(dSet, mISetupParams);
                 // must be the last table since large amount of data and parameters applied in order

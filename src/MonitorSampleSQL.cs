@@ -145,12 +145,16 @@ namespace DraroRel.Data
 
                 if (bParam.MethodList != null && bParam.MethodList.Count > 0)
                 {
+                    string methodName;
+                    int revision;
                     sb.Append("AND (");
-                    sb.AppendFormat("Methods.Name = '{0}'", EscapeSqlLiteral(bParam.MethodList[0]));
+                    AddInUtils.GetMethodAndRevision(bParam.MethodList[0].ToString(), out methodName, out revision);
+                    sb.AppendFormat("Methods.Name = '{0}'", EscapeSqlLiteral(methodName));
 
                     for (int i = 1; i < bParam.MethodList.Count; i++)
                     {
-                        sb.AppendFormat("OR Methods.Name = '{0}'", EscapeSqlLiteral(bParam.MethodList[i]));
+                        AddInUtils.GetMethodAndRevision(bParam.MethodList[i].ToString(), out methodName, out revision);
+                        sb.AppendFormat("OR Methods.Name = '{0}'", EscapeSqlLiteral(methodName));
                     }
                     sb.Append(")");
                 }

@@ -188,8 +188,11 @@ namespace DraroRel.Data
 			dtpTo.Value = dates.ToDate;
 
 			chkUnknowns.Checked = mParam.Unknowns;
-			chkCalStandards.Checked = mParam.CalStandards;
-			chkReslopeStandards.Checked = mParam.ReslopeStandards;
+			// the boxes stand for the types StdCalibId and StdReslopeId: where the labels swap
+			// them, each box shows the other flag
+			bool swapped = mParam.StdCalibId == 5;
+			chkCalStandards.Checked = swapped ? mParam.ReslopeStandards : mParam.CalStandards;
+			chkReslopeStandards.Checked = swapped ? mParam.CalStandards : mParam.ReslopeStandards;
 			chkQCs.Checked = mParam.QCs;
 			chkBlanks.Checked = mParam.Blanks;
 			chkRecoveries.Checked = mParam.Recoveries;
@@ -238,8 +241,9 @@ namespace DraroRel.Data
 			dates.ToDate = dtpTo.Value.Date;
 
 			mParam.Unknowns = chkUnknowns.Checked;
-			mParam.CalStandards = chkCalStandards.Checked;
-			mParam.ReslopeStandards = chkReslopeStandards.Checked;
+			bool swapped = mParam.StdCalibId == 5;
+			mParam.CalStandards = swapped ? chkReslopeStandards.Checked : chkCalStandards.Checked;
+			mParam.ReslopeStandards = swapped ? chkCalStandards.Checked : chkReslopeStandards.Checked;
 			mParam.QCs = chkQCs.Checked;
 			mParam.Blanks = chkBlanks.Checked;
 			mParam.Recoveries = chkRecoveries.Checked;
@@ -435,6 +439,9 @@ namespace DraroRel.Data
 					WriteScreen2();
 				mParam.SampleIDs = SelectedIds();
 				WriteOptions();
+				// Next reads the browser data; OK before screen 3 reads it for these choices
+				if (mScreen != 3)
+					mDataSet = mBSTier.GetBrowserData();
 			}
 			InitDerivedBrowserParam();
 		}

@@ -255,7 +255,8 @@ namespace DraroRel.Data
 					cmdText.AppendFormat("Methods.Name = {0} AND Methods.Version = '{1}'", AddNameParameter(nameParams, strMethodName), nRevision);
 					for (int i = 1; i < smplBrwParam.MethodList.Count; i++)
 					{
-						cmdText.AppendFormat(" OR Methods.Name = {0}", AddNameParameter(nameParams, smplBrwParam.MethodList[i]));
+						AddInUtils.GetMethodAndRevision(smplBrwParam.MethodList[i].ToString(), out strMethodName, out nRevision);
+						cmdText.AppendFormat(" OR Methods.Name = {0}", AddNameParameter(nameParams, strMethodName));
 					}
 					cmdText.Append(")");
 

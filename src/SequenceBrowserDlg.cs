@@ -109,6 +109,7 @@ namespace DraroRel.Data
 			chkGetRepeats.Checked = mParam.GetRepeats;
 			chkGetMethodData.Checked = mParam.GetMethodData;
 			chkGetAllSampleInfo.Checked = mParam.GetAllSampleInfo;
+			chkGetElements_CheckedChanged(chkGetElements, EventArgs.Empty);
 		}
 
 		private void WriteDates()
@@ -250,6 +251,14 @@ namespace DraroRel.Data
 			DataSet ds = RunBrowserData();
 			if (ds != null)
 				BindSequences(ds);
+		}
+
+		private void chkGetElements_CheckedChanged(object sender, EventArgs e)
+		{
+			// the repeats are read under the element lines, so only with them
+			if (!chkGetElements.Checked)
+				chkGetRepeats.Checked = false;
+			chkGetRepeats.Enabled = chkGetElements.Checked;
 		}
 
 		private void dgvSequences_SelectionChanged(object sender, EventArgs e)
@@ -431,6 +440,7 @@ namespace DraroRel.Data
 			this.chkGetElements.Name = "chkGetElements";
 			this.chkGetElements.Size = new Size(240, 20);
 			this.chkGetElements.Text = "Get element results";
+			this.chkGetElements.CheckedChanged += new EventHandler(this.chkGetElements_CheckedChanged);
 			this.chkGetRepeats.Location = new Point(12, 38);
 			this.chkGetRepeats.Name = "chkGetRepeats";
 			this.chkGetRepeats.Size = new Size(240, 20);

@@ -154,8 +154,9 @@ namespace DraroRel.Data.Tests
             Assert.Equal(new[] { "Alloy B-01 Dup", "Old steel 7" }, browse());
             setupParams.ActiveStateRef = SampleBrowserParam.ActiveState.All;
 
+            setupParams.MethodList.Add(AddInUtils.MethodEntry("SteelTrace", 1));
             setupParams.MethodList.Add(AddInUtils.MethodEntry("AlloyMajor", 2));
-            Assert.Equal(new[] { "Alloy B-01", "Alloy B-01 Dup", "Alloy Spike" }, browse());
+            Assert.Equal(new[] { "Alloy B-01", "Alloy B-01 Dup", "Alloy Spike", "Old steel 7", "River W-01", "River W-01 Recovery" }, browse().OrderBy(n => n));
             setupParams.MethodList.Clear();
 
             // no type chosen: the sample browser finds none, the element browser every type
@@ -175,6 +176,7 @@ namespace DraroRel.Data.Tests
             SampleBrowserParam setupParams = new SampleBrowserParam();
             setupParams.FolderList.Add("Alloys");
             setupParams.ActiveStateRef = SampleBrowserParam.ActiveState.Active;
+            setupParams.MethodList.Add(AddInUtils.MethodEntry("AlloyMajor", 2));
 
             Assert.Equal(15, provider.GetMonitorSample().GetLastRow(new DataTable(), setupParams));
             DataTable range = new DataTable();

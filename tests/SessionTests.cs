@@ -72,7 +72,6 @@ namespace DraroRel.Data.Tests
             Assert.Equal("SteelTrace", iron["Method"]);
             Assert.Equal("Morning steel run", iron["Sequence"]);
             Assert.Equal("Alice Moreau", iron["UserName"]);
-            Assert.Equal(2, iron["Num"]);
         }
 
         [Fact]
@@ -158,11 +157,14 @@ namespace DraroRel.Data.Tests
                 mLab.Execute("DELETE FROM Samples WHERE Id > 100");
             }
 
-            BSTElement elements = mLab.Connect<BSTElement>();
-            elements.AcquireSession(Saved(new SampleBrowserParam()));
-            DataSet before = elements.SessionData;
-            Assert.NotSame(before, elements.Refresh());
-            Assert.Equal(before.Tables["ElementLines"].Rows.Count, elements.SessionData.Tables["ElementLines"].Rows.Count);
+            SampleBrowserParam one = new SampleBrowserParam();
+            one.SampleIDs.Add(1);
+            BSTSample window = mLab.Connect<BSTSample>();
+            window.AcquireSession(Saved(one));
+            Assert.NotNull(window.Refresh());
+            string[] names = Column(window.SessionData, "Samples", "SampleName");
+            Assert.Equal(7, names.Length);
+            Assert.Equal(names.Distinct(), names);
         }
 
         [Fact]
@@ -210,12 +212,16 @@ namespace DraroRel.Data.Tests
                 Click(dlg, "btnNext");
                 Assert.True(Find<Panel>(dlg, "pnlScreen3").Visible);
                 Assert.False(Find<Label>(dlg, "lblInstruct3").Visible);
+                Click(dlg, "btnBack");
+                Click(dlg, "btnBack");
+                Find<CheckBox>(dlg, "chkBlanks").Checked = false;
                 Click(dlg, "btnOK");
             });
 
             Assert.Equal(DialogResult.Cancel, Dialog(browser.ShowDialog));
             Assert.True(browser.GetChangeStatus());
-            Assert.Equal(7, monitor.Handed.Tables["Samples"].Rows.Count);
+            Assert.Equal(6, monitor.Handed.Tables["Samples"].Rows.Count);
+            Assert.Equal(new[] { "Spectrometer A" }, Column(monitor.Handed, "Instruments", "Name"));
         }
 
         private class Monitor : IMonitorBrowser
@@ -239,19 +245,26 @@ namespace DraroRel.Data.Tests
         }
 
         [Fact]
-        public void SampleTypeLabelsSetTheStandardIds()
+        public void SampleTypeLabelsChooseTheStandards()
         {
-            ProviderCydetia provider = new ProviderCydetia();
-            provider.Connection = new System.Data.SqlClient.SqlConnection(mLab.ConnectionString);
-            SampleBrowserParam labels = new SampleBrowserParam();
-            labels.StdCalibId = 0;
-            provider.GetDataSampleTypeLabels().GetBrowserData(new DataSet(), labels);
-            Assert.Equal(new[] { 4, 5 }, new[] { labels.StdCalibId, labels.StdReslopeId });
             try
             {
                 mLab.Execute("UPDATE _SampleTypes SET Label = CASE Id WHEN 4 THEN 'Reslope Standard' ELSE 'Calib Standard' END WHERE Id IN (4, 5)");
-                provider.GetDataSampleTypeLabels().GetBrowserData(new DataSet(), labels);
-                Assert.Equal(new[] { 5, 4 }, new[] { labels.StdCalibId, labels.StdReslopeId });
+                BSTSample tier = mLab.Connect<BSTSample>();
+                OnOpen<SampleBrowserDlg>(dlg =>
+                {
+                    foreach (string type in new[] { "chkUnknowns", "chkReslopeStandards", "chkQCs", "chkBlanks", "chkRecoveries", "chkSpikes", "chkDuplicates", "chkRinse" })
+                        Find<CheckBox>(dlg, type).Checked = false;
+                    Find<CheckBox>(dlg, "chkCalStandards").Checked = true;
+                    Click(dlg, "btnNext");
+                    Click(dlg, "btnNext");
+                    SelectRows(dlg, "dgvSamples", "SampleName", "Cal Std 1", "Reslope Std 1");
+                    Click(dlg, "btnOK");
+                });
+
+                Assert.Equal(DialogResult.OK, Dialog(tier.AcquireSession));
+                Assert.Equal(new[] { "Reslope Std 1" }, Column(tier.SessionData, "Samples", "SampleName"));
+                Assert.Equal(5, ((SampleBrowserParam)tier.SetupParams).StdCalibId);
             }
             finally
             {

@@ -5,6 +5,7 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Windows.Forms;
 using Sherpa.BSTierInterface;
+using Sherpa.DataTierInterface;
 using Topos.DatabaseTypes;
 using Topos.TPDataTier;
 using Topos.TPDBConnection;
@@ -95,7 +96,9 @@ namespace Sherpa.SherpaBSTier
         {
             if (!mRefreshEnable)
                 return null;
-            mAcquisitionType = mAppendEnable ? AcquisitionType.RefreshGetData : AcquisitionType.Normal;
+            BrowserParam browserParam = mSetupParams as BrowserParam;
+            mAcquisitionType = mAppendEnable && browserParam != null && browserParam.IsRefreshNewSamplesState
+                ? AcquisitionType.RefreshGetData : AcquisitionType.Normal;
             DataSet refreshed = GetRefreshData();
             if (refreshed != null)
                 mDataSet = refreshed;

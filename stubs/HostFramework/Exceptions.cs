@@ -5,21 +5,11 @@ namespace Topos.ToposExceptions
 {
     public class BSTierException : Exception
     {
-        private string mUserAction;
-
         public BSTierException(string message) : base(message) { }
 
         public BSTierException(string message, Exception inner) : base(message, inner) { }
 
-        public BSTierException(string message, string userAction, Exception inner) : base(message, inner)
-        {
-            mUserAction = userAction;
-        }
-
-        public string UserAction
-        {
-            get { return mUserAction; }
-        }
+        public BSTierException(string message, string userAction, Exception inner) : base(message, inner) { }
     }
 }
 
