@@ -316,6 +316,7 @@ namespace DraroRel.Data
 			try 
 			{
 				BinaryFormatter bFormatter = new BinaryFormatter();
+				bFormatter.Binder = new SetupParamsBinder();
 				sampleBrwParam = (SampleBrowserParam)bFormatter.Deserialize(stream);
 				if(sampleBrwParam == null)
 					throw new BSTierException("Failed reading Query Parameters");

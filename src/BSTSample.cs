@@ -78,8 +78,8 @@ namespace DraroRel.Data
             for (int i = startingSamplesRow; i < samplesTable.Rows.Count; i++)
             {
                 drParent = samplesTable.Rows[i];
-                toDeleteParent = true;
                 DataRow[] childRows = drParent.GetChildRows(rel);
+                toDeleteParent = childRows.Length > 0;
                 foreach (DataRow dr in childRows)
                 {
                     if (delElementList.Contains(dr.ItemArray.GetValue(eleNameCol)))
@@ -223,6 +223,7 @@ namespace DraroRel.Data
             try
             {
                 BinaryFormatter bFormatter = new BinaryFormatter();
+                bFormatter.Binder = new SetupParamsBinder();
                 sampleBrwParam = (SampleBrowserParam)bFormatter.Deserialize(stream);
                 if (sampleBrwParam == null)
                     throw new BSTierException("Failed reading Query Parameters");

@@ -74,6 +74,7 @@ namespace DraroRel.Data
             try
             {
                 BinaryFormatter bf = new BinaryFormatter();
+                bf.Binder = new SetupParamsBinder();
                 bp = (SequenceBrowserParam)bf.Deserialize(stream);
 
                 if (bp == null)

@@ -256,7 +256,7 @@ namespace DraroRel.Data
 					for (int i = 1; i < smplBrwParam.MethodList.Count; i++)
 					{
 						AddInUtils.GetMethodAndRevision(smplBrwParam.MethodList[i].ToString(), out strMethodName, out nRevision);
-						cmdText.AppendFormat(" OR Methods.Name = {0}", AddNameParameter(nameParams, strMethodName));
+						cmdText.AppendFormat(" OR (Methods.Name = {0} AND Methods.Version = '{1}')", AddNameParameter(nameParams, strMethodName), nRevision);
 					}
 					cmdText.Append(")");
 

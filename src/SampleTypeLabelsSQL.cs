@@ -21,7 +21,7 @@ namespace DraroRel.Data
             string sqlCommand = "";
 
             // Build Query
-            sqlCommand = "SELECT Id, Label FROM _SampleTypes ST WHERE ST.Id IN ('4', '5')";
+            sqlCommand = "SELECT Id, Label FROM _SampleTypes ST WHERE ST.Id IN ('4', '5') ORDER BY ST.Id";
 
 			// Send Query
 			SqlCommand sqlcmd = new SqlCommand (sqlCommand, Connection);

@@ -71,7 +71,7 @@ namespace DraroRel.Data
             if (bParam.ManualWhereList != null)
                 sb.Append(" WHERE S.SequenceId IN " + bParam.ManualWhereList);
             else
-                sb.Append(" WHERE Sequences.DateCreated >= @StartDate and Sequences.DateCreated <= @EndDate");
+                sb.Append(" WHERE S.SequenceId IN (SELECT Id FROM Sequences WHERE Sequences.DateCreated >= @StartDate and Sequences.DateCreated <= @EndDate)");
             sb.Append(")");
 
             SqlCommand cmd = new SqlCommand(sb.ToString(), Connection);

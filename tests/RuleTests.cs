@@ -154,8 +154,8 @@ namespace DraroRel.Data.Tests
             Assert.Equal(new[] { "Alloy B-01 Dup", "Old steel 7" }, browse());
             setupParams.ActiveStateRef = SampleBrowserParam.ActiveState.All;
 
-            setupParams.MethodList.Add(AddInUtils.MethodEntry("SteelTrace", 1));
             setupParams.MethodList.Add(AddInUtils.MethodEntry("AlloyMajor", 2));
+            setupParams.MethodList.Add(AddInUtils.MethodEntry("SteelTrace", 1));
             Assert.Equal(new[] { "Alloy B-01", "Alloy B-01 Dup", "Alloy Spike", "Old steel 7", "River W-01", "River W-01 Recovery" }, browse().OrderBy(n => n));
             setupParams.MethodList.Clear();
 

@@ -97,6 +97,15 @@ namespace DraroRel.Data.Tests
             Assert.Equal(ds.Tables["ElementLines"].Rows.Count * 3, ds.Tables["ResultRepeats"].Rows.Count);
             foreach (string relation in new[] { "MethodData", "SequencesSamples", "SamplesElementLines", "ElementLinesResultRepeats" })
                 Assert.NotNull(ds.Relations[relation]);
+
+            // no sequence chosen: the lines and repeats of the sequences created in the date window
+            SequenceBrowserParam today = new SequenceBrowserParam();
+            today.GetMethodData = false;
+            today.GetRepeats = true;
+            ds = mLab.Connect<BSTSequence>().AcquireSession(Saved(today));
+            Assert.Equal(new[] { "Morning steel run" }, Column(ds, "Sequences", "SequenceName"));
+            Assert.Equal(30, ds.Tables["ElementLines"].Rows.Count);
+            Assert.Equal(90, ds.Tables["ResultRepeats"].Rows.Count);
         }
 
         [Fact]
@@ -197,6 +206,11 @@ namespace DraroRel.Data.Tests
             BSTSample monitorTier = mLab.Connect<BSTSample>();
             monitorTier.AcquireSession(Saved(monitor));
             Assert.Equal(new object[] { "SampleType = 'Unknown'" }, ((MonitorBrowserParam)monitorTier.SetupParams).FilterList.ToArray());
+
+            // a saved query reads back the query parameters alone, no other type
+            sample.FolderList.Add(new Uri("file:///lab/folders"));
+            BSTierException error = Assert.Throws<BSTierException>(() => mLab.Connect<BSTSample>().AcquireSession(Saved(sample)));
+            Assert.Equal("Failed reading Query Parameters", error.Message);
         }
 
         [Fact]
