@@ -66,9 +66,9 @@ namespace DraroRel.Data
 			string strDupNum;
 			string key;
       
-			DataTable dtLines = (DataTable)dataSet.Tables["ElementLines"];
-			DataTable dtlinesUnique = (DataTable)dataSet.Tables["ElementsUnique"];
-			DataTable dtSamples = (DataTable)dataSet.Tables["Samples"];
+			DataTable dtLines = dataSet.Tables["ElementLines"];
+			DataTable dtlinesUnique = dataSet.Tables["ElementsUnique"];
+			DataTable dtSamples = dataSet.Tables["Samples"];
 			object value = new object();
 			Hashtable hashIndex = new Hashtable();
 
@@ -305,7 +305,7 @@ namespace DraroRel.Data
 		protected override ISetupParams EstablishSetupParams()
 		{
 			SampleBrowserParam sampleBrwParam = new SampleBrowserParam();
-			mISetupParams = (ISetupParams)sampleBrwParam;
+			mISetupParams = sampleBrwParam;
 			return mISetupParams;
 		}
 
@@ -335,7 +335,7 @@ namespace DraroRel.Data
 			}
 			
 			if(sampleBrwParam != null)
-				mISetupParams = (ISetupParams)sampleBrwParam;
+				mISetupParams = sampleBrwParam;
 			return mISetupParams;
 		}
 
@@ -571,7 +571,7 @@ namespace DraroRel.Data
 		//*******************************************************************
 		public override void TestConnection()
 		{
-			IGenPurpose GenPurpose = ((ITopos)mProviderCydetia).GetGenPurpose();
+			IGenPurpose GenPurpose = mProviderCydetia.GetGenPurpose();
 			try
 			{
 				GenPurpose.TestConnection();

@@ -434,7 +434,7 @@ namespace DraroRel.Data
         //*******************************************************************
         public override void TestConnection()
         {
-            IGenPurpose GenPurpose = ((ITopos)mProviderCydetia).GetGenPurpose();
+            IGenPurpose GenPurpose = mProviderCydetia.GetGenPurpose();
             try
             {
                 GenPurpose.TestConnection();

@@ -47,11 +47,11 @@ namespace DraroRel.Data
 		{
 			if(mProviderCydetia != null)
 			{
-				mIGetDataSequence = (IGetData)mProviderCydetia.GetSequence();
-				mIGetDataMethod = (IGetData)mProviderCydetia.GetSequenceMethodData();
-				mIGetDataSamples = (IGetData)mProviderCydetia.GetSequenceSample();
-                mIGetDataElements = (IGetData)mProviderCydetia.GetSequenceElements();
-                mIGetDataRepeats = (IGetData)mProviderCydetia.GetSequenceRepeats();
+				mIGetDataSequence = mProviderCydetia.GetSequence();
+				mIGetDataMethod = mProviderCydetia.GetSequenceMethodData();
+				mIGetDataSamples = mProviderCydetia.GetSequenceSample();
+                mIGetDataElements = mProviderCydetia.GetSequenceElements();
+                mIGetDataRepeats = mProviderCydetia.GetSequenceRepeats();
 			}
 		}
 
@@ -195,7 +195,7 @@ namespace DraroRel.Data
 
 		public override void TestConnection()
 		{
-			IGenPurpose igp = ((ITopos)mProviderCydetia).GetGenPurpose();
+			IGenPurpose igp = mProviderCydetia.GetGenPurpose();
 
 			try
 			{

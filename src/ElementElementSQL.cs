@@ -37,7 +37,7 @@ namespace DraroRel.Data
 				" WHERE SampleId in (SELECT Id FROM Samples " + 
 				" WHERE Samples.AcquireDate >= @StartDate and Samples.AcquireDate <= @EndDate)";
 			// Send query
-			SqlCommand sqlcmd = new SqlCommand (sqlCommand.ToString (), Connection);
+			SqlCommand sqlcmd = new SqlCommand (sqlCommand, Connection);
 			// fill the parameter with data
 			sqlcmd.Parameters.Add ("@StartDate", SqlDbType.DateTime, 8).Value = startDate;
 			sqlcmd.Parameters.Add ("@EndDate", SqlDbType.DateTime, 8).Value = endDate;

@@ -144,7 +144,7 @@ namespace DraroRel.Data
                     " WHERE Samples.AcquireDate >= @StartDate and Samples.AcquireDate <= @EndDate)";
             }
 
-            SqlCommand command = new SqlCommand(sb.ToString (), Connection);
+            SqlCommand command = new SqlCommand(sb, Connection);
             command.Parameters.Add("@StartDate", SqlDbType.DateTime, 8).Value = startDate;
             command.Parameters.Add("@EndDate", SqlDbType.DateTime, 8).Value = endDate;
 

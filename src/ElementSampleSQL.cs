@@ -277,7 +277,7 @@ namespace DraroRel.Data
 			{
 				cmdText.Append("AND (");
 				cmdText.Append("S.ModeId = '");
-				cmdText.Append((int)smplBrwParam.ModeId);
+				cmdText.Append(smplBrwParam.ModeId);
 				cmdText.Append("'");
 				cmdText.Append(")");
 			}
