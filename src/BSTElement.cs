@@ -304,8 +304,7 @@ namespace DraroRel.Data
 		//*******************************************************************
 		protected override ISetupParams EstablishSetupParams()
 		{
-			SampleBrowserParam sampleBrwParam = new SampleBrowserParam();
-			mISetupParams = sampleBrwParam;
+			mISetupParams = new SampleBrowserParam();
 			return mISetupParams;
 		}
 

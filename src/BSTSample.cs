@@ -189,7 +189,6 @@ namespace DraroRel.Data
         //*******************************************************************
         protected override IBSTierSetup InvokeBSTierSetup()
         {
-            IBSTierSetup dlgSetup;
             DataSet labelDs = new DataSet();
             try
             {
@@ -205,14 +204,12 @@ namespace DraroRel.Data
                 labelDs = null;
             }
 
-            dlgSetup = new SampleBrowserDlg(this, mISetupParams);
-            return dlgSetup;
+            return new SampleBrowserDlg(this, mISetupParams);
         }
         //*******************************************************************
         protected override ISetupParams EstablishSetupParams()
         {
-            SampleBrowserParam SampleBrwParam = new SampleBrowserParam();
-            mISetupParams = SampleBrwParam;
+            mISetupParams = new SampleBrowserParam();
             return mISetupParams;
         }
 

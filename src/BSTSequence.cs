@@ -57,8 +57,7 @@ namespace DraroRel.Data
 
         protected override IBSTierSetup InvokeBSTierSetup()
         {
-            SequenceBrowserDlg bseqBrowser = new SequenceBrowserDlg(this, mISetupParams);
-            return bseqBrowser;
+            return new SequenceBrowserDlg(this, mISetupParams);
         }
 
         protected override ISetupParams EstablishSetupParams()

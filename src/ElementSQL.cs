@@ -172,8 +172,7 @@ namespace DraroRel.Data
 
         public bool ValidateData(int RecordId)
         {
-            bool isDataPresent = false;
-            return isDataPresent;
+            return false;
         }
 		
 		

@@ -59,9 +59,7 @@ namespace DraroRel.Data
 
         public int GetRowCount(DataTable tbl, ISetupParams brParam, int fromID)
         {
-            int result = -1;
-
-            return result;
+            return -1;
 
         }
         public int GetDataRowRange(DataTable tbl, ISetupParams brParam, int fromID, int toID)

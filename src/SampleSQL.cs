@@ -387,8 +387,7 @@ namespace DraroRel.Data
 		}
 		public bool ValidateData(int RecordId)
 		{
-			bool bRet = false;
-			return(bRet);
+			return false;
 		}
 
 		#endregion

@@ -18,10 +18,8 @@ namespace DraroRel.Data
 
 		public void GetBrowserData (DataSet dataSet, ISetupParams setupParam)
 		{
-            string sqlCommand = "";
-
             // Build Query
-            sqlCommand = "SELECT Id, Label FROM _SampleTypes ST WHERE ST.Id IN ('4', '5') ORDER BY ST.Id";
+            string sqlCommand = "SELECT Id, Label FROM _SampleTypes ST WHERE ST.Id IN ('4', '5') ORDER BY ST.Id";
 
 			// Send Query
 			SqlCommand sqlcmd = new SqlCommand (sqlCommand, Connection);

@@ -60,8 +60,7 @@ namespace DraroRel.Data
 
 		public bool ValidateData (int RecordId)
 		{
-			bool retValue = false;
-			return retValue;
+			return false;
 		}
 
 		#endregion

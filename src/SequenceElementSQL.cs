@@ -106,8 +106,7 @@ namespace DraroRel.Data
         }
         public bool ValidateData(int RecordId)
         {
-            bool result = false;
-            return result;
+            return false;
         }
 	}
 }

@@ -56,8 +56,7 @@ namespace DraroRel.Data
         }
         public bool ValidateData(int RecordId)
         {
-            bool result = false;
-            return result;
+            return false;
         }
 	}
 }
