@@ -570,10 +570,10 @@ namespace DraroRel.Data
 		//*******************************************************************
 		public override void TestConnection()
 		{
-			IGenPurpose GenPurpose = mProviderCydetia.GetGenPurpose();
+			IGenPurpose genPurpose = mProviderCydetia.GetGenPurpose();
 			try
 			{
-				GenPurpose.TestConnection();
+				genPurpose.TestConnection();
 			}
 			catch (DataTierException e)
 			{

@@ -130,21 +130,21 @@ namespace DraroRel.Data
             DateTime startDate = sampleParam.StartDate;
             DateTime endDate = sampleParam.EndDate;
 
-            string sb;
+            string sqlCommand;
 
             if (whereManual != null)
             {
-                sb = "SELECT DISTINCT ElementName FROM ElementLines " +
+                sqlCommand = "SELECT DISTINCT ElementName FROM ElementLines " +
                      " WHERE SampleId IN " + whereManual;
             }
             else
             {
-                sb = "SELECT DISTINCT ElementName FROM ElementLines " +
+                sqlCommand = "SELECT DISTINCT ElementName FROM ElementLines " +
                     " WHERE SampleId in (SELECT Id FROM Samples " +
                     " WHERE Samples.AcquireDate >= @StartDate and Samples.AcquireDate <= @EndDate)";
             }
 
-            SqlCommand command = new SqlCommand(sb, Connection);
+            SqlCommand command = new SqlCommand(sqlCommand, Connection);
             command.Parameters.Add("@StartDate", SqlDbType.DateTime, 8).Value = startDate;
             command.Parameters.Add("@EndDate", SqlDbType.DateTime, 8).Value = endDate;
 
